@@ -1,0 +1,134 @@
+using System;
+
+namespace SOLNOTEC.Support
+{
+    /// <summary>
+    /// Tracks whether one file exists in a directory and reports changes through onChanged.
+    /// </summary>
+    public class SOLNOTECFileFlag : IDisposable
+    {
+        public Action<string> onConsole;
+        public Action<string, Exception> onException;
+        public Action<bool> onChanged;
+
+        private bool flagSet;
+        private readonly string flagDirectory;
+        private readonly string flagFileName;
+        private readonly object stateLock = new object();
+        private SOLNOTECFileWatcher watcher;
+        private bool disposed;
+
+        public SOLNOTECFileFlag(string directory, string fileName)
+        {
+            flagDirectory = directory;
+            flagFileName = fileName;
+        }
+
+        public bool isSet
+        {
+            get { return flagSet; }
+        }
+
+        private void setFlag(bool state)
+        {
+            flagSet = state;
+        }
+
+        public void Dispose()
+        {
+            onConsole?.Invoke(aa.hm(-825084769) + flagDirectory + flagFileName);
+            disposed = true;
+
+            try
+            {
+                watcher?.Dispose();
+                watcher = null;
+            }
+            catch (Exception ex)
+            {
+                onException?.Invoke(aa.hm(-825084750), ex);
+            }
+        }
+
+        public void Start()
+        {
+            onConsole?.Invoke(aa.hm(-825084714) + flagDirectory + flagFileName);
+
+            try
+            {
+                SOLNOTECFile.EnsureDirectory(flagDirectory);
+
+                watcher = new SOLNOTECFileWatcher(flagDirectory, flagFileName, false);
+                watcher.onConsole = watcherConsole;
+                watcher.onException = watcherException;
+                watcher.onCreated = fileCreated;
+                watcher.onDeleted = fileDeleted;
+                watcher.onLost = watcherLost;
+                watcher.Start();
+
+                // The initial check runs after the watcher starts so a file created in between is
+                // not missed.
+                updateState(SOLNOTECFile.Exists(flagDirectory, flagFileName));
+            }
+            catch (Exception ex)
+            {
+                onException?.Invoke(aa.hm(-825084693), ex);
+            }
+        }
+
+        private void updateState(bool b)
+        {
+            onConsole?.Invoke(string.Format(aa.hm(-825084147), flagDirectory, flagFileName, b));
+            // No notifications after Dispose, even from late watcher callbacks.
+            if (disposed)
+                return;
+            lock (stateLock)
+            {
+                // Only real transitions are reported; duplicate create or delete events are
+                // dropped.
+                if (b == isSet)
+                    return;
+
+                setFlag(b);
+            }
+
+            try
+            {
+                // Called outside stateLock so a handler can read isSet without blocking.
+                onChanged?.Invoke(b);
+            }
+            catch (Exception ex)
+            {
+                onException?.Invoke(aa.hm(-825084120), ex);
+            }
+        }
+
+        private void watcherConsole(string b)
+        {
+            onConsole?.Invoke(b);
+        }
+
+        private void watcherException(string b, Exception g)
+        {
+            onException?.Invoke(b, g);
+        }
+
+        private void fileCreated(SOLNOTECFileEvent b)
+        {
+            updateState(true);
+        }
+
+        private void fileDeleted(SOLNOTECFileEvent b)
+        {
+            updateState(false);
+        }
+
+        /// <summary>
+        /// When the watcher loses track, the state is rebuilt from whether the file exists now.
+        /// </summary>
+        private void watcherLost()
+        {
+            updateState(SOLNOTECFile.Exists(flagDirectory, flagFileName));
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace SOLNOTEC.BaseClass.EntityModel
+{
+    public enum SOLNOTECPowerBankControlMode { FullControl }
+}

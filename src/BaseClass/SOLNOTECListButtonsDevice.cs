@@ -1,0 +1,7 @@
+namespace SOLNOTEC.BaseClass
+{
+    public class SOLNOTECListButtonsDevice : SOLNOTECBaseDevice
+    {
+        public string coverType { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace SOLNOTEC.Support
+{
+    public enum SOLNOTECFileChange { Created, Deleted, Renamed }
+}

@@ -79,11 +79,11 @@ namespace SOLNOTEC.Tests
         {
             using CPLLCSDKExtension driver = start();
             SOLNOTECPowerBankDevice bank = banks(driver)[0];
-            bank.Capabilities.powerBank.cyclePowerDelay = 2;
+            bank.Capabilities.powerBank.cyclePowerDelay = 3;
             driver.SendCommand(bank.ID + ".cyclePower");
-            Thread.Sleep(1000);
+            Thread.Sleep(2000);
             driver.SendCommand(bank.ID + ".cyclePower");
-            Thread.Sleep(1500);
+            Thread.Sleep(2000);
             Assert.Equal(false, value(driver, bank.ID + ".isOn"));
             Assert.True(waitFor(() => (bool)value(driver, bank.ID + ".isOn")));
         }

@@ -90,16 +90,17 @@ namespace SOLNOTEC.Support
                     return;
 
                 setFlag(b);
-            }
 
-            try
-            {
-                // Called outside stateLock so a handler can read isSet without blocking.
-                onChanged?.Invoke(b);
-            }
-            catch (Exception ex)
-            {
-                onException?.Invoke(aa.hm(-825084120), ex);
+                try
+                {
+                    // Called inside stateLock so concurrent changes reach the handler in the order
+                    // they were stored.
+                    onChanged?.Invoke(b);
+                }
+                catch (Exception ex)
+                {
+                    onException?.Invoke(aa.hm(-825084120), ex);
+                }
             }
         }
 

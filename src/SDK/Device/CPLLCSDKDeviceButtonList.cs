@@ -25,20 +25,20 @@ namespace SOLNOTEC.SDK.Device
 
 		protected virtual CPLLCSDKExtensionUIButtonList newList(string item, int number)
 		{
-			return new CPLLCSDKExtensionUIButtonList(ezd(), eze().coverType, 100, item, number);
+			return new CPLLCSDKExtensionUIButtonList(getOwner(), getListDevice().coverType, 100, item, number);
 		}
 
-		protected SOLNOTECBaseDevice buf()
+		protected SOLNOTECBaseDevice getDevice()
 		{
 			return device;
 		}
 
-		protected ICPLLCOwner ezd()
+		protected ICPLLCOwner getOwner()
 		{
 			return owner;
 		}
 
-		protected SOLNOTECListButtonsDevice eze()
+		protected SOLNOTECListButtonsDevice getListDevice()
 		{
 			return device as SOLNOTECListButtonsDevice;
 		}

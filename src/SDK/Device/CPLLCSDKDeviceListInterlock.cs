@@ -12,10 +12,10 @@ namespace SOLNOTEC.SDK.Device
 
 		protected override CPLLCSDKExtensionUIButtonList newList(string item, int number)
 		{
-			onConsole?.Invoke(string.Format(aa.hm(-825031559), buf().Name, item, number));
+			onConsole?.Invoke(string.Format(aa.hm(-825031559), getDevice().Name, item, number));
 			// Returns the interlock subclass so that Current and setMode can downcast _list; any
 			// other list type makes Current return an empty string and setMode do nothing.
-			return new CPLLCSDKExtensionUIListInterlock(ezd(), eze().coverType, 100, item, number);
+			return new CPLLCSDKExtensionUIListInterlock(getOwner(), getListDevice().coverType, 100, item, number);
 		}
 
 		/// <summary>
@@ -26,7 +26,7 @@ namespace SOLNOTEC.SDK.Device
 
 		public void setMode(string mode)
 		{
-			onConsole?.Invoke(aa.hm(-825031498) + buf().Name + aa.hm(-825031469) + mode);
+			onConsole?.Invoke(aa.hm(-825031498) + getDevice().Name + aa.hm(-825031469) + mode);
 
 			(_list as CPLLCSDKExtensionUIListInterlock)?.setMode(mode);
 		}

@@ -14,15 +14,13 @@ namespace SOLNOTEC.Support
         public static void checkDirectory()
         {
             onConsole?.Invoke(aa.hm(-825084567));
-            DirectoryInfo Alpha = new DirectoryInfo(getSOLNOTECDirectory);
+            DirectoryInfo baseDirectory = new DirectoryInfo(getSOLNOTECDirectory);
             // When the base directory already exists, the logs directory is not checked.
-            if (Alpha.Exists == true) return;
+            if (baseDirectory.Exists) return;
 
-            DirectoryInfo Bravo = new DirectoryInfo(getSOLNOTECLogger);
-            if (Bravo.Exists == false) Bravo.Create();
-            if (Alpha.Exists == false) Alpha.Create();
-
-            return;
+            DirectoryInfo logDirectory = new DirectoryInfo(getSOLNOTECLogger);
+            if (!logDirectory.Exists) logDirectory.Create();
+            if (!baseDirectory.Exists) baseDirectory.Create();
         }
 
         public static void EnsureDirectory(string directory)

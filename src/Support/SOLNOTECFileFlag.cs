@@ -76,9 +76,9 @@ namespace SOLNOTEC.Support
             }
         }
 
-        private void updateState(bool b)
+        private void updateState(bool state)
         {
-            onConsole?.Invoke(string.Format(aa.hm(-825084147), flagDirectory, flagFileName, b));
+            onConsole?.Invoke(string.Format(aa.hm(-825084147), flagDirectory, flagFileName, state));
             // No notifications after Dispose, even from late watcher callbacks.
             if (disposed)
                 return;
@@ -86,16 +86,16 @@ namespace SOLNOTEC.Support
             {
                 // Only real transitions are reported; duplicate create or delete events are
                 // dropped.
-                if (b == isSet)
+                if (state == isSet)
                     return;
 
-                setFlag(b);
+                setFlag(state);
 
                 try
                 {
                     // Called inside stateLock so concurrent changes reach the handler in the order
                     // they were stored.
-                    onChanged?.Invoke(b);
+                    onChanged?.Invoke(state);
                 }
                 catch (Exception ex)
                 {
@@ -104,22 +104,22 @@ namespace SOLNOTEC.Support
             }
         }
 
-        private void watcherConsole(string b)
+        private void watcherConsole(string message)
         {
-            onConsole?.Invoke(b);
+            onConsole?.Invoke(message);
         }
 
-        private void watcherException(string b, Exception g)
+        private void watcherException(string message, Exception ex)
         {
-            onException?.Invoke(b, g);
+            onException?.Invoke(message, ex);
         }
 
-        private void fileCreated(SOLNOTECFileEvent b)
+        private void fileCreated(SOLNOTECFileEvent fileEvent)
         {
             updateState(true);
         }
 
-        private void fileDeleted(SOLNOTECFileEvent b)
+        private void fileDeleted(SOLNOTECFileEvent fileEvent)
         {
             updateState(false);
         }

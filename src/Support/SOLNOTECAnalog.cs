@@ -182,10 +182,10 @@ namespace SOLNOTEC.Support
                         {
                             if (generation != timerGeneration) return;
 
-                            int b = Math.Abs(target - currentValue);
+                            int gap = Math.Abs(target - currentValue);
                             // Finish exactly on the target once the remaining gap is no larger
                             // than one step, so no overshoot or wrap past ushort limits.
-                            if (b <= step)
+                            if (gap <= step)
                             {
                                 setValue(target);
                                 stopTimer();
@@ -213,12 +213,12 @@ namespace SOLNOTEC.Support
             return (ushort)(percentage * Crestron1Percent);
         }
 
-        public static ushort FromCrestron(ushort percentage)
+        public static ushort FromCrestron(ushort level)
         {
-            if (percentage == Crestron100Percent)
+            if (level == Crestron100Percent)
                 return 100;
             // Adding 0.5 before truncation rounds to the nearest percent.
-            return (ushort)((percentage / (float)Crestron1Percent) + 0.5f);
+            return (ushort)((level / (float)Crestron1Percent) + 0.5f);
         }
 
         public static short Scale(short value, short inLow, short inHigh, short outLow, short outHigh)
@@ -240,18 +240,18 @@ namespace SOLNOTEC.Support
             return percentage;
         }
 
-        private void startStepping(bool b)
+        private void startStepping(bool up)
         {
             lock (valueLock)
             {
                 stopTimer();
-                if (step(b))
+                if (step(up))
                 {
                     int generation = timerGeneration;
 
                     // The first repeat waits startTimer ms (at least 1), later repeats use
                     // incrementTimer; one-shot timer re-armed by setting Interval.
-                    this.stepTimer = new System.Timers.Timer((double)Math.Max((int)startTimer, 1)) { AutoReset = false };
+                    this.stepTimer = new System.Timers.Timer(Math.Max((int)startTimer, 1)) { AutoReset = false };
                     stepTimer.Elapsed += (s, e) =>
                     {
                         lock (valueLock)
@@ -260,7 +260,7 @@ namespace SOLNOTEC.Support
 
                             // Setting Interval on a stopped one-shot timer starts it again; when
                             // the limit is reached it is not re-armed.
-                            if (step(b))
+                            if (step(up))
                                 stepTimer.Interval = incrementTimer == 0 ? 1 : incrementTimer;
                         }
                         raiseChanged();
@@ -271,11 +271,11 @@ namespace SOLNOTEC.Support
             raiseChanged();
         }
 
-        private bool step(bool b)
+        private bool step(bool up)
         {
             ushort v = currentValue;
             ushort t;
-            if (b)
+            if (up)
                 t = (v < Max) ? (ushort)(v + 1) : Max;
             else
                 t = (v > Min) ? (ushort)(v - 1) : Min;
@@ -283,12 +283,12 @@ namespace SOLNOTEC.Support
             setValue(t);
 
             // True while another step in the same direction is still possible.
-            return b ? t < Max : t > Min;
+            return up ? t < Max : t > Min;
         }
 
-        private void setValue(ushort b)
+        private void setValue(ushort value)
         {
-            currentValue = b;
+            currentValue = value;
             valueVersion++;
         }
 
@@ -313,21 +313,21 @@ namespace SOLNOTEC.Support
                 {
                     while (true)
                     {
-                        ushort a;
+                        ushort value;
                         lock (valueLock)
                         {
                             if (valueVersion == raisedVersion)
                                 break;
 
                             raisedVersion = valueVersion;
-                            a = currentValue;
+                            value = currentValue;
                         }
 
                         try
                         {
                             // Invoked outside valueLock so handlers may read or set the value
                             // without deadlock.
-                            analogChanged?.Invoke(a);
+                            analogChanged?.Invoke(value);
                         }
                         catch (Exception ex)
                         {

@@ -273,17 +273,17 @@ namespace SOLNOTEC.Support
 
         private bool step(bool up)
         {
-            ushort v = currentValue;
-            ushort t;
+            ushort current = currentValue;
+            ushort next;
             if (up)
-                t = (v < Max) ? (ushort)(v + 1) : Max;
+                next = (current < Max) ? (ushort)(current + 1) : Max;
             else
-                t = (v > Min) ? (ushort)(v - 1) : Min;
+                next = (current > Min) ? (ushort)(current - 1) : Min;
 
-            setValue(t);
+            setValue(next);
 
             // True while another step in the same direction is still possible.
-            return up ? t < Max : t > Min;
+            return up ? next < Max : next > Min;
         }
 
         private void setValue(ushort value)

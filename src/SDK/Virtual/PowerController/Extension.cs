@@ -89,9 +89,9 @@ namespace SOLNOTEC.SDK.Virtual.PowerController
             return controller;
         }
 
-        private static SOLNOTECPowerBankDevice createBank(int b)
+        private static SOLNOTECPowerBankDevice createBank(int number)
         {
-            SOLNOTECPowerBankDevice dev = new SOLNOTECPowerBankDevice() { ID = string.Format(aa.hm(-825085015), b), Name = string.Format(aa.hm(-825084999), b), Manufacturer = aa.hm(-825085113), Model = aa.hm(-825085083), isAvailable = true };
+            SOLNOTECPowerBankDevice dev = new SOLNOTECPowerBankDevice() { ID = string.Format(aa.hm(-825085015), number), Name = string.Format(aa.hm(-825084999), number), Manufacturer = aa.hm(-825085113), Model = aa.hm(-825085083), isAvailable = true };
             SOLNOTECPowerBank pb = dev.Capabilities.powerBank;
             pb.isOn = false;
             pb.numberOfLoads = 1;
@@ -100,8 +100,8 @@ namespace SOLNOTEC.SDK.Virtual.PowerController
             // Delay range is 1 to 60 seconds in 1-second steps; the default of 5 lies inside it.
             pb.cyclePowerDelayRange = new SOLNOTECRange() { min = 1.0, max = 60.0, step = 1.0 };
             SOLNOTECDeviceComponentLabel label = dev.Capabilities.deviceComponentLabel;
-            label.number = b;
-            label.text = string.Format(aa.hm(-825084999), b);
+            label.number = number;
+            label.text = string.Format(aa.hm(-825084999), number);
             return dev;
         }
 
